@@ -672,6 +672,7 @@ public class GameManager : MonoBehaviour {
   /// Receives the health.
   /// </summary>
   public void ReceiveHealth(){
+    PlayMovieAds();
   }
 
   // Some Setters/Getters

@@ -35,7 +35,8 @@ public class UIEvents : MonoBehaviour {
 	}
 	public void RateGame()
 	{
-		
+		// Opens the game's store page.
+		Application.OpenURL ("market://details?id=YOUR_PACKAGE_NAME");
 	}
 	public void ShowSettings()
 	{
