@@ -39,6 +39,7 @@ public class FurBallEvent : MonoBehaviour {
       GameManager.Instance.HitObstacle();
     }
 
+    // A hit that ended the round leaves the ball out of play
     alive = GameManager.Instance.GameReady;
   }
 }
