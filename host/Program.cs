@@ -35,7 +35,8 @@ public static class Program {
     string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
     float x, y, seconds;
     if(words.Length == 2 && words[0] == "wait" && Number(words[1], out seconds)){
-      for(int i = 0; i < Frames(seconds); i++)
+      int frames = Frames(seconds);
+      for(int i = 0; i < frames; i++)
         Engine.Frame();
       return true;
     }
