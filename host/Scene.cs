@@ -62,8 +62,12 @@ public static class Scene {
     card.AddComponent<HowToPlay>();
     Buttons = card.AddComponent<UIEvents>();
 
+    // A HUD label at the root: it shows on every screen and keeps the last score at game over
+    GameObject score = new GameObject("Score");
+    score.AddComponent<Text>().text = "0";
+    score.AddComponent<Score>();
+
     GameObject play = new GameObject("PlayScreen");
-    Label("Score", play, "0").gameObject.AddComponent<Score>();
     Label("Ready", play, "Ready");
     Label("StartCountdown", play, "");
     Label("MessageText", play, "");
@@ -83,7 +87,7 @@ public static class Scene {
     Child("SoundMusic", settings).AddComponent<Image>();
     Child("Vibration", settings).AddComponent<Image>();
 
-    Screens = new[] { splash, title, play, gameOver, reward, settings, new GameObject("GrayOverlay") };
+    Screens = new[] { splash, title, score, play, gameOver, reward, settings, new GameObject("GrayOverlay") };
   }
 
   static GameObject Child(string name, GameObject parent){

@@ -754,6 +754,7 @@ public class GameManager : MonoBehaviour {
 
     this.Score = 0;
     bestScoreUI.text = "BEST: " + this.Score;
+    ResetPlayer();
     rewardScreen.SetActive(false);
     StartGame();
   }

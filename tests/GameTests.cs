@@ -174,6 +174,7 @@ public class GameTests {
     Run("wait 0.2");
     Assert.True(Shows("GameOverScreen"));
     Assert.False(Shows("PlayScreen"));
+    Assert.Equal("1", Label("Score"));
     Assert.Equal(1, PlayerPrefs.GetInt("rrbestscore"));
     heard = Heard();
     Assert.Contains("ads: banner shown", heard);
@@ -310,6 +311,7 @@ public class GameTests {
     Assert.False(Shows(reward == "HEALTH" ? "Helmet" : "Heart"));
     Run("click CloseRewardSreen");
     Assert.True(Shows("PlayScreen"));
+    Assert.Equal("0", Label("Score"));
   }
 
   [Fact]
