@@ -1,4 +1,3 @@
-using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,8 +16,6 @@ public static class Scene {
   /// Loads the scene and plays its first frame.
   /// </summary>
   public static void Load(){
-    // The scripts read their numbers in the current culture, as on a device set to English
-    CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
     Engine.Load(Build);
     Engine.Frame();
   }

@@ -63,9 +63,9 @@ public static class GameData {
                                          "{'Obstacle': [{'ObstacleType': 'H_SMALL', 'XPosition': -3.3}, {'ObstacleType': 'H_MEDIUM', 'XPosition': 0, 'Orbit' : 'ccw'}, " +
                                          "{'ObstacleType': 'H_SMALL', 'XPosition': 3.3}], 'SpawnTime': 1}]}, " +
                                          "{'SpawnTime': 0.5, 'Group': [{'Obstacle': [{'ObstacleType': 'H_MEDIUM', 'XPosition': -1.5, 'Orbit' : 'ccw'}], 'SpawnTime': 0.9}, " +
-                                         "{'Obstacle': [{'ObstacleType': 'H_SMALL', 'XPosition': 1.5}], 'SpawnTime': 0.9, 'Orbit' : 'cw'}, " +
-                                         "{'Obstacle': [{'ObstacleType': 'H_MEDIUM', 'XPosition': -1.5}], 'SpawnTime': 0.9, 'Orbit' : 'ccw'}, " +
-                                         "{'Obstacle': [{'ObstacleType': 'H_SMALL', 'XPosition': 1.5}], 'SpawnTime': 0.9, 'Orbit' : 'cw'}]}, {'SpawnTime': 0.5, 'RushMode': true}, " +
+                                         "{'Obstacle': [{'ObstacleType': 'H_SMALL', 'XPosition': 1.5, 'Orbit' : 'cw'}], 'SpawnTime': 0.9}, " +
+                                         "{'Obstacle': [{'ObstacleType': 'H_MEDIUM', 'XPosition': -1.5, 'Orbit' : 'ccw'}], 'SpawnTime': 0.9}, " +
+                                         "{'Obstacle': [{'ObstacleType': 'H_SMALL', 'XPosition': 1.5, 'Orbit' : 'cw'}], 'SpawnTime': 0.9}]}, {'SpawnTime': 0.5, 'RushMode': true}, " +
                                          "{'SpawnTime': 0.5, 'Group': [{'Obstacle': [{'ObstacleType': 'H_MEDIUM', 'XPosition': -1.5, 'Orbit' : 'ccw'}], 'SpawnTime': 0.5}]}, " +
                                          "{'SpawnTime': 0.5, 'Group': [{'Obstacle': [{'ObstacleType': 'H_MEDIUM', 'XPosition': -1.5, 'Orbit' : 'ccw'}], 'SpawnTime': 0.5}]}, " +
                                          "{'SpawnTime': 0.5, 'Group': [{'Obstacle': [{'ObstacleType': 'H_MEDIUM', 'XPosition': 1.5, 'Orbit' : 'cw'}], 'SpawnTime': 0.5}]}, " +

@@ -347,6 +347,9 @@ public class GameManager : MonoBehaviour {
     ShowOptions options = new ShowOptions();
     options.pause = true;
     options.resultCallback = (ShowResult result) => {
+      // Only a video watched to its end gives a reward
+      if(result != ShowResult.Finished)
+        return;
       reward.Play();
       rewardScreen.SetActive(true);
       receivedBonus = UnityEngine.Random.Range(0,2);
@@ -753,7 +756,7 @@ public class GameManager : MonoBehaviour {
     }
 
     this.Score = 0;
-    bestScoreUI.text = "BEST: " + this.Score;
+    bestScoreUI.text = "BEST: " + bestScore;
     ResetPlayer();
     rewardScreen.SetActive(false);
     StartGame();

@@ -24,6 +24,7 @@ public class ObjectPoolScript : MonoBehaviour {
       if(pooledObjects[i]==null){
         int variation = Random.Range(0,targetObjects.Length);
         GameObject newObj = (GameObject)Instantiate(targetObjects[variation]);
+        newObj.transform.parent = transform.parent.transform.parent;
         newObj.SetActive(false);
         pooledObjects[i] = newObj;
         return pooledObjects[i];
@@ -37,6 +38,7 @@ public class ObjectPoolScript : MonoBehaviour {
     if(willGrow){
       int variation = Random.Range(0,targetObjects.Length);
       GameObject newObj = (GameObject)Instantiate(targetObjects[variation]);
+      newObj.transform.parent = transform.parent.transform.parent;
       pooledObjects.Add (newObj);
       return newObj;
     }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 public class Obstacle : MonoBehaviour {
 
@@ -54,6 +55,7 @@ public class Obstacle : MonoBehaviour {
       // If obstacle is way out of the screen then disable it from hierarchy
       if (transform.position.y < (-screenHeight / 2.0f) - 2.0f) {
         orbit = null;
+        rot = 0f;
         transform.rotation = Quaternion.Euler (0, 0, 0);
         gameObject.SetActive (false);
         scored = false;
@@ -74,6 +76,6 @@ public class Obstacle : MonoBehaviour {
   /// </summary>
   /// <param name="angle">Angle.</param>
   public void Angle(string angle){
-    transform.rotation = Quaternion.Euler(0,0,float.Parse(angle));
+    transform.rotation = Quaternion.Euler(0,0,float.Parse(angle, CultureInfo.InvariantCulture));
   }
 }

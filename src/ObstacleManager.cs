@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using JsonFx.Json;
@@ -250,14 +251,14 @@ public class ObstacleManager : MonoBehaviour {
                     // Because rushModeObstacleIndex is set back to 0 once the burst ends, this
                     // check reads the first set's SpawnTime again. The one-second tail below
                     // therefore only starts counting after rushModeTimer passes that value.
-                    if(rushModeTimer >= float.Parse(currentRushSequence.SpawnTime)) { //wait for the spawntime until he next set
+                    if(rushModeTimer >= float.Parse(currentRushSequence.SpawnTime, CultureInfo.InvariantCulture)) { //wait for the spawntime until he next set
                         if(!onRushEnded) {
                             foreach(LevelObject obs in currentRushSequence.Obstacle) { //selects a horizontal drop from the given [5] drops
                                 GameObject obstacle = GetObstacle(obs.ObstacleType);
                                 // This adds the set's SpawnTime once per obstacle, not once per
                                 // set. Five obstacles with SpawnTime "0.5" add 2.5. The value is
                                 // only logged.
-                                totalTime += float.Parse(currentRushSequence.SpawnTime);
+                                totalTime += float.Parse(currentRushSequence.SpawnTime, CultureInfo.InvariantCulture);
                                 obstacle.transform.parent = this.transform;
                                 // The spawn height is one unit above the top edge, because the
                                 // camera is centred and screenHeight is twice orthographicSize.
@@ -314,9 +315,9 @@ public class ObstacleManager : MonoBehaviour {
                                         obsHSmallPool.CreatePool();
                                         obsHMediumPool.CreatePool();
                                         obsVSmallPool.CreatePool();
-                                        // The loop stops before clouds.Count - 1. With the six
-                                        // clouds loaded in Awake, it shuffles clouds 3 and 4 only.
-                                        for(int i = 3; i < clouds.Count - 1; i++) {
+                                        // With the six clouds loaded in Awake, it shuffles
+                                        // clouds 3, 4 and 5, the ones that are played again.
+                                        for(int i = 3; i < clouds.Count; i++) {
                                             Reshuffle(clouds[i]); //Reshuffle similar clouds
                                         }
                                         Debug.Log("Cloud reset to 3 and shuffled" +  cloudIndex);
@@ -336,7 +337,7 @@ public class ObstacleManager : MonoBehaviour {
                 if(currentPattern.Message != null) {
                     obstacleReady = false;
                     bufferTimer += Time.deltaTime;
-                    float timeToWait = float.Parse(currentPattern.SpawnTime);
+                    float timeToWait = float.Parse(currentPattern.SpawnTime, CultureInfo.InvariantCulture);
                     //wait for the spawntime before showing the message
 
                     if(bufferTimer >= timeToWait + 2f && bufferTimer <= timeToWait + 4f) { //displays message for 2 seconds
@@ -387,13 +388,13 @@ public class ObstacleManager : MonoBehaviour {
                 
                     // A pattern waits its own SpawnTime, and then each group waits its SpawnTime
                     // since the previous group.
-                    if(spawnPatternTimer >= float.Parse(currentPattern.SpawnTime) && currentPattern.Group != null) {
+                    if(spawnPatternTimer >= float.Parse(currentPattern.SpawnTime, CultureInfo.InvariantCulture) && currentPattern.Group != null) {
 
                         Group currentGroup = currentPattern.Group[spawnObstacleIndex];
         
                         spawnObstacleTimer += Time.deltaTime;
                 
-                        if(spawnObstacleTimer >= float.Parse(currentGroup.SpawnTime)) {
+                        if(spawnObstacleTimer >= float.Parse(currentGroup.SpawnTime, CultureInfo.InvariantCulture)) {
                         	foreach(LevelObject obs in currentGroup.Obstacle) {
 		                        GameObject obstacle = GetObstacle(obs.ObstacleType);
 		                        obstacle.transform.parent = this.transform;
@@ -429,7 +430,7 @@ public class ObstacleManager : MonoBehaviour {
                                         obsHSmallPool.CreatePool();
                                         obsHMediumPool.CreatePool();
                                         obsVSmallPool.CreatePool();
-                                        for(int i = 3; i < clouds.Count - 1; i++) {
+                                        for(int i = 3; i < clouds.Count; i++) {
                                             Reshuffle(clouds[i]); //Reshuffle similar clouds
                                         }
                                         Debug.Log("Cloud reset to 3 and shuffled" + cloudIndex);

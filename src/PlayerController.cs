@@ -42,6 +42,7 @@ public class PlayerController : MonoBehaviour {
 							print ("Touch index " + touch.fingerId + " ended at position " + touch.position);
 							break;
 						case TouchPhase.Canceled:
+							isTouching = false;
 							print ("Touch index " + touch.fingerId + " cancelled");
 							break;
 						}

@@ -1,6 +1,7 @@
 // Stand-in for the ad services: Unity Ads (UnityEngine.Advertisements), AdMob (GoogleMobileAds)
 // and Chartboost (ChartboostSDK). Not the services, only the members that the game's scripts
-// call: each request prints a line to standard output, and a video is watched to its end at once.
+// call: each request prints a line to standard output, and a video is watched to its end at once,
+// unless a test has it end otherwise.
 using System;
 
 namespace UnityEngine.Advertisements {
@@ -15,6 +16,9 @@ namespace UnityEngine.Advertisements {
   public static class Advertisement {
     public static bool allowPrecache;
 
+    // How the next videos end
+    public static ShowResult result = ShowResult.Finished;
+
     public static bool isSupported {
       get { return true; }
     }
@@ -25,7 +29,7 @@ namespace UnityEngine.Advertisements {
     public static void Show(string zoneId, ShowOptions options){
       Console.WriteLine("ads: video shown");
       if(options != null && options.resultCallback != null)
-        options.resultCallback(ShowResult.Finished);
+        options.resultCallback(result);
     }
   }
 }

@@ -1,8 +1,10 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using UnityEngine.UI;
 using Xunit;
 
@@ -142,6 +144,11 @@ public class GameTests {
     Run("touch 100 1800 0.5");
     Run("touch 1000 1780 0.5");
     Assert.Equal(45, Angle("Player"), 2);
+    // A touch that the system cancels stops the turn, as one lifted does
+    Engine.Frame(new Touch { position = new Vector2(100, 300), phase = TouchPhase.Began });
+    Engine.Frame(new Touch { position = new Vector2(100, 300), phase = TouchPhase.Canceled });
+    Run("wait 0.5");
+    Assert.Equal(48, Angle("Player"), 2);
   }
 
   [Fact]
@@ -217,6 +224,12 @@ public class GameTests {
 
   [Fact]
   public void CloudsOneToFiveComeInOrderWithRushesThenCloudThreeAgain(){
+    // On a device that writes a half as 0,5
+    CultureInfo culture = CultureInfo.CurrentCulture;
+    CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+    comma.NumberFormat.NumberDecimalSeparator = ",";
+    comma.NumberFormat.NumberGroupSeparator = ".";
+    CultureInfo.CurrentCulture = comma;
     Skip();
     MovePlayerAway();
     string clouds = "1";
@@ -237,6 +250,14 @@ public class GameTests {
     Assert.Equal("123453", clouds);
     Assert.True(rushed);
     Assert.True(Game.GameReady);
+    CultureInfo.CurrentCulture = culture;
+
+    // What the pool makes later sits with the rest under the ObstacleManager
+    ObjectPoolScript pool = GameObject.Find("ObsHSmallPool").GetComponent<ObjectPoolScript>();
+    pool.pooledObjects[0] = null;
+    Assert.Equal("ObstacleManager", pool.GetPooledObject().transform.parent.gameObject.name);
+    pool.pooledObjects.ForEach(o => o.SetActive(true));
+    Assert.Equal("ObstacleManager", pool.GetPooledObject().transform.parent.gameObject.name);
   }
 
   [Fact]
@@ -318,6 +339,13 @@ public class GameTests {
   public void TheVideosExtraHealthSurvivesOneHit(){
     Skip();
     GameOverScreen();
+    // A video skipped gives nothing
+    Advertisement.result = ShowResult.Skipped;
+    Run("click ShowAds");
+    Advertisement.result = ShowResult.Finished;
+    Assert.False(Shows("RewardScreen"));
+    Assert.True(Shows("GameOverScreen"));
+    Assert.DoesNotContain("sound: Reward", Heard());
     Reward("ShowAds", "HEALTH");
     Assert.True(Shows("ExtraHealth"));
     Assert.True(WaitFor(() => !Shows("ExtraHealth"), 30));
