@@ -164,8 +164,7 @@ public class GameManager : MonoBehaviour {
 
 
     bestScore = PlayerPrefs.GetInt(SCORE_PREF_NAME);
-    string bestScoreText = PlayerPrefs.GetInt(SCORE_PREF_NAME).ToString();
-    bestScoreUI.text = "BEST: " + (bestScoreText == "0" ? "0" : bestScoreText);
+    bestScoreUI.text = "BEST: " + bestScore;
 
 
 

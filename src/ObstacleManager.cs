@@ -138,12 +138,10 @@ public class ObstacleManager : MonoBehaviour {
     /// Clears all obstacles from the screen and resets game timers
     /// </summary>
 	public void ClearObstacles(){
+        rushStreakEffect.SetActive(false);
 		// FindGameObjectsWithTag returns only active objects, so pooled obstacles that are already
 		// inactive are left as they are.
-		GameObject[] allObstacles = null;
-        rushStreakEffect.SetActive(false);
-        if(allObstacles == null)
-            allObstacles = GameObject.FindGameObjectsWithTag("Obstacle");
+        GameObject[] allObstacles = GameObject.FindGameObjectsWithTag("Obstacle");
          
         foreach(GameObject obs in allObstacles){
             obs.SetActive(false);
