@@ -12,7 +12,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// Plays the host's scene as a player would, one test a job, then the rules that the jobs rest on.
+/// Plays the host's scene as a player would: first what a player does, then the rules beneath it.
 /// </summary>
 public class GameTests {
 
